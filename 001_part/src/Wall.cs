@@ -1,0 +1,424 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// A segment in a chain of walls raised by a tower. The segments are linked through
+/// previous_sibling and next_sibling, and the chain ends at parent.
+/// </summary>
+[System.Serializable]
+public class Wall : MonoBehaviour
+{
+	public GameObject start_parent;
+	public GameObject parent;
+	public GameObject previous_sibling;
+	public GameObject next_sibling;
+	public Vector3 rest_position = default(Vector3);
+	public int owner = 0;
+	public int turn_created = 0;
+	public bool manual_kill = false;
+	public bool disabled_a = false;
+	public Material static_mat;
+	public Material normal_mat;
+	public GameObject graphics;
+	public GameObject emitter;
+	private Vector3 initial_position = default(Vector3);
+	private TurnManager manager;
+	public bool alive = true;
+	public bool firstchild = false;
+	private GameObject ps;
+	private GameObject ps2;
+	private GameObject ps3;
+	private GameObject ps4;
+	private GameObject ps5;
+	private GameObject ps6;
+	private bool kill_particle_fired = false;
+	private ObjectPool pool = default(ObjectPool);
+	public AudioClip popsound;
+	public AudioClip landsound;
+	public AudioClip killsound;
+	public Wall() {}
+	public virtual void Start()
+	{
+		ps = GameObject.Find("ps_wall_land");
+		ps2 = GameObject.Find("ps_wall_kill");
+		ps3 = GameObject.Find("ps_wall_kill_smoke");
+		ps4 = GameObject.Find("ps_wall_kill_black");
+		ps5 = GameObject.Find("ps_wall_kill_debris");
+		ps6 = GameObject.Find("ps_wall_dead_smoke");
+		((Component) this).audio.clip = popsound;
+		((Component) this).audio.Play();
+		// The first segment links back to itself, which marks the head of the chain. Kill uses
+		// this to leave a stub instead of destroying it.
+		if (!((bool) previous_sibling))
+		{
+			previous_sibling = ((Component) this).gameObject;
+			firstchild = true;
+		}
+		if (!((bool) next_sibling))
+		{
+			next_sibling = parent;
+		}
+	}
+	
+	public virtual void Update()
+	{
+		if ((bool) manual_kill)
+		{
+			StartCoroutine( "Kill", true );
+		}
+		// Two turn increments after creation, meaning one full round, the wall takes its owner's
+		// plain wall tag and loses the static look.
+		if ((float) manager.turncounter == turn_created + 2f)
+		{
+			if (!(bool) disabled_a)
+			{
+				if (owner == 0)
+				{
+					((Component) this).gameObject.tag = "RedWall";
+				}
+				if (owner == 1)
+				{
+					((Component) this).gameObject.tag = "BlackWall";
+				}
+				graphics.renderer.material = normal_mat;
+				emitter.particleSystem.Stop();
+			}
+		}
+	}
+	
+	/// <summary>
+	/// Fall looks up manager itself. Update and Kill use manager too, so Fall must start before
+	/// those run.
+	/// </summary>
+	public virtual IEnumerator Fall()
+	{
+		manager = (TurnManager) GameObject.FindWithTag("Manager").GetComponent( typeof(TurnManager) );
+		initial_position = ((Component) this).transform.position;
+		float t = 0f;
+		if ((bool) alive)
+		{
+			while (t < 1f)
+			{
+				if ((bool) alive)
+				{
+					// Holds the turn open while the wall is moving.
+					manager.can_end_turn = false;
+					((Component) this).transform.position = Vector3.Lerp(initial_position, rest_position, t);
+					t += Time.deltaTime;
+				}
+				yield return null;
+			}
+		}
+		if ((bool) alive)
+		{
+			ps.transform.position = rest_position;
+			ps.particleSystem.Emit(1);
+			((Component) this).audio.clip = landsound;
+			((Component) this).audio.Play();
+		}
+		else
+		{
+			yield break;
+		}
+		// Because of this exit, the parent null check just below can never set anything.
+		if (parent == null || start_parent == null)
+		{
+			yield break;
+		}
+		if (parent == null)
+		{
+			parent = ((Component) this).gameObject;
+		}
+		if (next_sibling == null)
+		{
+			next_sibling = ((Component) this).gameObject;
+		}
+		if (previous_sibling == null)
+		{
+			previous_sibling = next_sibling;
+		}
+		if ((bool) ((Component) this).gameObject && next_sibling == parent && (bool) previous_sibling && (bool) parent)
+		{
+			// Measures how far this last segment overshoots its gap to the previous sibling
+			// compared with the tower's final target. It then pulls the segment back by 0.45 of
+			// that and shortens its z scale by 1.5 times it. For example, factor 0.2 moves it 0.09
+			// back and sets the scale to 0.7.
+			float factor = Vector3.Distance(previous_sibling.transform.position, ((Component) this).transform.position) - 0.3f - (Vector3.Distance(((Tower)parent.GetComponent(typeof(Tower))).final_target, ((Component) this).transform.position) - 0.45f);
+			((Component) this).transform.position = ((Component) this).transform.position - ((Component) this).transform.forward * factor * 0.45f;
+			Vector3 vect = ((Component) this).transform.localScale;
+			Vector3 temp = vect;
+			float temp2;
+			vect.z = temp2 = 1f - factor * 1.5f;
+			Vector3 temp3 = vect;
+			((Component) this).transform.localScale = temp3;
+		}
+	}
+	
+	public virtual void Harden()
+	{
+		if ((bool) alive)
+		{
+			graphics.renderer.material = static_mat;
+			emitter.particleSystem.Play();
+		}
+	}
+	
+	public virtual void OnTriggerStay( Collider other  )
+	{
+		if (parent == null)
+		{
+			parent = ((Component) this).gameObject;
+		}
+		bool check = false;
+		// Walls already tagged static for their owner are skipped.
+		if (((Component) this).gameObject.tag != "RedWallStatic" && owner == 0 || ((Component) this).gameObject.tag != "BlackWallStatic" && owner == 1)
+		{
+			check = true;
+		}
+		if ((bool) check)
+		{
+			// A wall ignores its own chain neighbours and its tower.
+			if (((Component) this).gameObject.tag != "Stub" && ((Component) other).transform.gameObject != previous_sibling && ((Component) other).transform.gameObject != next_sibling && ((Component) other).transform.gameObject != start_parent && ((Component) other).transform.gameObject != parent)
+			{
+				string hash = ((Component) other).gameObject.tag;
+				if (hash == "RedWallStatic")
+				{
+					StartCoroutine( "Kill", false );
+					manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+				}
+				else
+				{
+					if (hash == "BlackWallStatic")
+					{
+						manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+						StartCoroutine( "Kill", false );
+					}
+					else
+					{
+						if (hash == "RedWall")
+						{
+							if (((Component) this).gameObject.tag == "RedWallFlying")
+							{
+								manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+								StartCoroutine( "Kill", false );
+							}
+						}
+						else
+						{
+							if (hash == "BlackWall")
+							{
+								if (((Component) this).gameObject.tag == "BlackWallFlying")
+								{
+									manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+									StartCoroutine( "Kill", false );
+								}
+							}
+							else
+							{
+								if (hash == "RedWallFlying")
+								{
+									if (((Component) this).gameObject.tag == "BlackWall")
+									{
+										manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+										StartCoroutine( "Kill", false );
+									}
+								}
+								else
+								{
+									if (hash == "BlackWallFlying")
+									{
+										if (((Component) this).gameObject.tag == "RedWall")
+										{
+											manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+											StartCoroutine( "Kill", false );
+										}
+									}
+									else
+									{
+										if (hash == "Black")
+										{
+											if (((Component) this).gameObject.tag == "RedWallFlying" || ((Component) this).gameObject.tag == "BlackWallFlying")
+											{
+												manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+												StartCoroutine( "Kill", false );
+											}
+										}
+										else
+										{
+											if (hash == "Red")
+											{
+												if (((Component) this).gameObject.tag == "RedWallFlying" || ((Component) this).gameObject.tag == "BlackWallFlying")
+												{
+													manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+													StartCoroutine( "Kill", false );
+												}
+											}
+											else
+											{
+												if (hash == "BlackFlying")
+												{
+													// A flying tower is hit only after its timer passes
+													// 0.2 s, which keeps it from being destroyed as it
+													// launches.
+													if (!(((Tower)((Component) other).gameObject.GetComponent(typeof(Tower))).timer <= 0.2f))
+													{
+														print("killing tower");
+														if ((bool) ((Tower)((Component) other).gameObject.GetComponent(typeof(Tower))).alive)
+														{
+															((Component) other).gameObject.BroadcastMessage("KillFromTower", SendMessageOptions.DontRequireReceiver);
+														}
+													}
+												}
+												else
+												{
+													if (hash == "RedFlying")
+													{
+														if (!(((Tower)((Component) other).gameObject.GetComponent(typeof(Tower))).timer <= 0.2f))
+														{
+															print("killing tower");
+															if ((bool) ((Tower)((Component) other).gameObject.GetComponent(typeof(Tower))).alive)
+															{
+																((Component) other).gameObject.BroadcastMessage("KillFromTower", SendMessageOptions.DontRequireReceiver);
+															}
+														}
+													}
+													else
+													{
+														if (hash == "Disabled")
+														{
+															return;
+														}
+														else
+														{
+															if (hash == "RedStub")
+															{
+																if (((Component) this).gameObject.tag == "RedWallFlying")
+																{
+																	manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+																	StartCoroutine( "Kill", false );
+																}
+															}
+															else
+															{
+																if (hash == "BlackStub")
+																{
+																	if (((Component) this).gameObject.tag == "BlackWallFlying")
+																	{
+																		manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+																		StartCoroutine( "Kill", false );
+																	}
+																}
+															}
+														}
+													}
+												}
+											}
+										}
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+	}
+	
+	/// <summary>
+	/// Tagging Disabled first stops OnTriggerStay and the neighbour broadcasts from re-entering
+	/// this chain.
+	/// </summary>
+	public virtual IEnumerator Kill( bool force  )
+	{
+		bool check = true;
+		if (!(bool) disabled_a)
+		{
+			((Component) this).gameObject.tag = "Disabled";
+			if (previous_sibling.gameObject.tag != "Disabled")
+			{
+				previous_sibling.BroadcastMessage("DisableInFlight", SendMessageOptions.DontRequireReceiver);
+			}
+			if (next_sibling.gameObject.tag != "Disabled")
+			{
+				next_sibling.BroadcastMessage("DisableInFlight", SendMessageOptions.DontRequireReceiver);
+			}
+			disabled_a = true;
+			parent.tag = "Disabled";
+			parent.BroadcastMessage("DestroyWalls", SendMessageOptions.DontRequireReceiver);
+		}
+		manager.can_end_turn = false;
+		if (!(bool) kill_particle_fired)
+		{
+			ps2.transform.position = ((Component) this).transform.position;
+			ps2.particleSystem.Emit(3);
+			ps3.transform.position = ((Component) this).transform.position;
+			ps3.particleSystem.Emit(3);
+			ps4.transform.position = ((Component) this).transform.position;
+			ps4.particleSystem.Emit(3);
+			ps5.transform.position = ((Component) this).transform.position;
+			ps5.particleSystem.startColor = graphics.renderer.material.GetColor("_Color") * 0.8f;
+			ps5.particleSystem.Emit(3);
+			manager.ShakeCam(0);
+			((Component) this).audio.clip = killsound;
+			((Component) this).audio.Play();
+			kill_particle_fired = true;
+		}
+		// The short delay makes the destruction ripple down the chain one segment at a time.
+		yield return new WaitForSeconds((float)0.1);
+		if ((bool) previous_sibling && previous_sibling != ((Component) this).gameObject)
+		{
+			previous_sibling.BroadcastMessage("Kill", false, SendMessageOptions.DontRequireReceiver);
+		}
+		if (next_sibling != null)
+		{
+			next_sibling.BroadcastMessage("Kill", false, SendMessageOptions.DontRequireReceiver);
+		}
+		alive = false;
+		// A head segment survives a collision kill as a stub at its rest position. Only a forced
+		// kill removes it.
+		if (!(bool) firstchild || force == check)
+		{
+			Object.Destroy(((Component) this).gameObject);
+		}
+		else
+		{
+			if (owner == 0)
+			{
+				((Component) this).gameObject.tag = "RedStub";
+			}
+			if (owner == 1)
+			{
+				((Component) this).gameObject.tag = "BlackStub";
+			}
+			((Component) this).transform.position = rest_position;
+			graphics.renderer.material = normal_mat;
+			emitter.particleSystem.Stop();
+		}
+	}
+	
+	public virtual void DisableInFlight()
+	{
+		// Freezes the whole chain at its rest positions once without destroying it. The Disabled
+		// tag check keeps the spread from looping.
+		if (!(bool) disabled_a)
+		{
+			((Component) this).gameObject.tag = "Disabled";
+			if (previous_sibling.gameObject.tag != "Disabled")
+			{
+				previous_sibling.BroadcastMessage("DisableInFlight", SendMessageOptions.DontRequireReceiver);
+			}
+			if (next_sibling.gameObject.tag != "Disabled")
+			{
+				next_sibling.BroadcastMessage("DisableInFlight", SendMessageOptions.DontRequireReceiver);
+			}
+			manager.can_end_turn = false;
+			disabled_a = true;
+			((Component) this).transform.position = rest_position;
+		}
+	}
+	public virtual void Main()
+	{
+		
+	}
+}
