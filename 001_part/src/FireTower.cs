@@ -155,6 +155,7 @@ public class FireTower : MonoBehaviour
 		}
 		else
 		{
+			cameramanager.ShotWindup();
             // The circle diameter follows power: power 0.5 with maxdistance 5 gives 5.
             drag_circle.transform.localScale = new Vector3( ((maxdistance*2)*power), 0.4263864f, 
 			                                               ((maxdistance*2)*power));

@@ -1,0 +1,45 @@
+// Stand-in for the banner and interstitial ad service: no ad network and no ad content; what is shown is printed.
+using System;
+using UnityEngine;
+
+namespace GoogleMobileAds.Api
+{
+	public enum AdPosition { Top }
+
+	public class AdSize
+	{
+		public static readonly AdSize Banner = new AdSize();
+	}
+
+	public class AdRequest
+	{
+		public class Builder
+		{
+			public AdRequest Build() { return new AdRequest(); }
+		}
+	}
+
+	public class BannerView
+	{
+		string unit;
+		public BannerView(string adUnitId, AdSize size, AdPosition position) { unit = adUnitId; }
+		public void LoadAd(AdRequest request) { Host.Record("banner shown " + unit); }
+		public void Destroy() { Host.Record("banner gone " + unit); }
+	}
+
+	public class InterstitialAd
+	{
+		string unit;
+		bool loaded;
+		public event EventHandler<EventArgs> AdClosed;
+		public InterstitialAd(string adUnitId) { unit = adUnitId; }
+		public void LoadAd(AdRequest request) { loaded = true; }
+		public bool IsLoaded() { return loaded; }
+		// Shown, then closed at once, as by a person closing it.
+		public void Show()
+		{
+			Host.Record("interstitial shown " + unit);
+			if (AdClosed != null) AdClosed(this, EventArgs.Empty);
+		}
+	}
+}
