@@ -97,6 +97,10 @@ public static class Scene
 		// Objects played by a tween on a click, shown at alpha 1; those inactive until opened are made inactive below.
 		ui.graphic_mars = Tween("graphic_mars");
 		ui.menu_ui = Tween("menu_ui");
+		// The menu's fade hides it, or shows it again, once played.
+		TweenAlpha menu_fade = ui.menu_ui.GetComponent<TweenAlpha>();
+		menu_fade.eventReceiver = manager;
+		menu_fade.callWhenFinished = "ToggleMenuVisibility";
 		ui.ingame_menu_ui = Tween("ingame_menu_ui", 0);
 		ui.screen_intro = Tween("screen_intro");
 		ui.screen_local = Tween("screen_local", 0);

@@ -38,7 +38,14 @@ public class UIPopupList : MonoBehaviour
 public class TweenAlpha : MonoBehaviour
 {
 	public float alpha = 1f;
+	// Told by message when the tween has played.
+	public GameObject eventReceiver;
+	public string callWhenFinished;
 
-	// A click plays the tween the other way: shown fades out, hidden fades in.
-	void OnClick() { alpha = alpha < 0.5f ? 1f : 0f; }
+	// A click plays the tween the other way, at once: shown fades out, hidden fades in.
+	void OnClick()
+	{
+		alpha = alpha < 0.5f ? 1f : 0f;
+		if (eventReceiver != null) eventReceiver.SendMessage(callWhenFinished, SendMessageOptions.DontRequireReceiver);
+	}
 }
