@@ -80,7 +80,9 @@ public class LocalPlayTests : Game
 		Assert.Equal(fire.maxdistance * 2 * fire.power, fire.drag_circle.transform.localScale.x, 3);
 		AudioSource tick = Camera.main.GetComponent<AudioSource>();
 		Assert.True(tick.isPlaying && tick.clip == fire.dragsound);
-		Assert.NotEqual(ui.camPositions[0], Camera.main.transform.position);
+		Vector3 lead = player.manager.GetComponent<CameraManager>().camproject;
+		Assert.NotEqual(Vector3.zero, lead);
+		Assert.Equal(ui.camPositions[0] + new Vector3(lead.x, 0, lead.y), Camera.main.transform.position);
 	}
 
 	[Fact]

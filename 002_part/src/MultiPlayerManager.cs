@@ -60,7 +60,9 @@ public class MultiPlayerManager : RealTimeMultiplayerListener
 		else
 		{
 			Vector3 a = turnmanager.angle;
-			Send(string.Format(CultureInfo.InvariantCulture, "T {0} {1} {2} {3} {4}", turnmanager.selected_tower_id, turnmanager.power, a.x, a.y, a.z));
+			// A turn that fired nothing timed out: power -1, whatever power was last set.
+			float power = ( turnmanager.tower_fired ) ? turnmanager.power : -1f;
+			Send(string.Format(CultureInfo.InvariantCulture, "T {0} {1} {2} {3} {4}", turnmanager.selected_tower_id, power, a.x, a.y, a.z));
 		}
 		turnmanager.multi_turn_sent = true;
 		turnmanager.multi_end_turn = false;
@@ -117,11 +119,12 @@ public class MultiPlayerManager : RealTimeMultiplayerListener
 		}
 	}
 	
+	// The opponent leaving before the end aborts the game; after it, the game is simply finished.
 	public void OnPeersDisconnected(string[] participant_ids)
 	{
 		if ( State == GameState.SettingUp || State == GameState.Playing )
 		{
-			State = GameState.Aborted;
+			State = Manager().GetComponent<TurnManager>().game_over ? GameState.Finished : GameState.Aborted;
 		}
 	}
 	

@@ -772,7 +772,7 @@ public class UIManager : MonoBehaviour
 				}
 				if ( ! turnmanager.local && challenger )
 				{
-					challenged = false;
+					challenger = false;
 					Social.ReportProgress ("YOUR_ACHIEVEMENT_I_CHALLENGE_YOU_ID", 100, (bool success) => {});
 				}
 				label.text = "You win!";
