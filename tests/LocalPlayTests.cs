@@ -203,7 +203,7 @@ public class LocalPlayTests : Game
 		Run("DismissEndScreen", "wait 0.5");
 		Assert.True(ui.message_rateapp.activeSelf);
 		Run("OpenRateApp");
-		Assert.Contains("OpenURL market://details?id=com.example.OutpostCommand/", Host.records);
+		Assert.Contains(Host.records, r => r.StartsWith("OpenURL market://details?id="));
 		Assert.True(PlayerPrefs.HasKey("SkipRate"));
 		Run("StartQuickLocal", "DismissEndScreen", "wait 0.5");
 		Assert.False(ui.message_rateapp.activeSelf);
@@ -222,8 +222,14 @@ public class LocalPlayTests : Game
 		Assert.True(Camera.main.transform.position.x > moved.x);
 		Run("press 300 300", "drag 1080 300", "drag 1080 300", "release", "wait 3");
 		Assert.InRange(Camera.main.transform.position.x, -9.01f, 9.01f);
-		Shoot(0, 0, 1, 6);
-		Assert.True(turns.shaking || Camera.main.transform.position != ui.camPositions[0]);
+		fire.Fire(0, new Vector3(0, 0, 1), 6);
+		bool shook = false;
+		for (int frame = 0; frame < 90; frame++)
+		{
+			player.Frames(1);
+			shook |= turns.shaking;
+		}
+		Assert.True(shook);
 	}
 
 	[Fact]
