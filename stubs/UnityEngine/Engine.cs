@@ -17,7 +17,6 @@ namespace UnityEngine
 		internal static double now;
 		public static float deltaTime;
 		public static int frameCount;
-		public static float time { get { return (float) now; } }
 	}
 
 	public struct Touch
@@ -108,7 +107,6 @@ namespace UnityEngine
 		public void SetColor(string property, Color color) { colors[property] = color; }
 		public Color GetColor(string property) { Color c; colors.TryGetValue(property, out c); return c; }
 		public void SetFloat(string property, float value) { floats[property] = value; }
-		public float GetFloat(string property) { float f; floats.TryGetValue(property, out f); return f; }
 	}
 
 	public class Renderer : Component

@@ -90,7 +90,6 @@ namespace UnityEngine
 			transform = AddComponent<Transform>();
 			Host.objects.Add(this);
 		}
-		public GameObject() : this("New Game Object") {}
 
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return active_self; } }
