@@ -185,7 +185,6 @@ public class Player
 			else if ((f.Name.StartsWith("message_") || f.Name.StartsWith("screen_") || f.Name.EndsWith("menu_ui") || f.Name == "intro_group") && (tween == null || tween.alpha >= 0.5f))
 				open.Add(f.Name);
 		}
-		if (ui.intro_group.activeInHierarchy) Console.WriteLine("label intro_text: {0}", ui.intro_text.GetComponent<UILabel>().text);
 		Console.WriteLine("open: " + string.Join(", ", open));
 		Console.WriteLine("power: {0:0.00}, blocked {1}, ring {2:0.00}, selected {3}", fire.power, fire.shot_blocked, ui.powernumber_circle.GetComponent<UISprite>().fillAmount,
 			fire.tower_selected ? fire.tower.name : "none");
