@@ -32,6 +32,8 @@ public class Player
 		Player player = new Player();
 		string line;
 		while ((line = Console.ReadLine()) != null) player.Run(line);
+		// The engine writes the PlayerPrefs when the app quits.
+		PlayerPrefs.Save();
 	}
 
 	public void Frames(int count) { for (int i = 0; i < count; i++) Host.Step(step); }
@@ -93,36 +95,35 @@ public class Player
 				return true;
 			case "SetMainColor":
 			case "SetAccentColor":
-				return Slide(word[0], (word[0] == "SetMainColor" ? "main_" : "accent_") + word[1].Replace("Slider", "").ToLower(), Number(word[2]));
+				return Slide((word[0] == "SetMainColor" ? "main_" : "accent_") + word[1].Replace("Slider", "").ToLower(), Number(word[2]));
 			case "SetMainVolume":
-				return Slide(word[0], "main_volume", Number(word[1]));
+				return Slide("main_volume", Number(word[1]));
 			case "SetMusicVolume":
-				return Slide(word[0], "music_volume", Number(word[1]));
+				return Slide("music_volume", Number(word[1]));
 			case "SetMusicTrack":
 				GameObject list = GameObject.Find("track_list");
 				if (list == null) return Closed();
-				UIPopupList.current = list.GetComponent<UIPopupList>();
-				UIPopupList.current.value = rest;
-				manager.SendMessage(word[0]);
-				UIPopupList.current = null;
+				list.GetComponent<UIPopupList>().value = rest;
 				return true;
 		}
 		if (Service(word, rest)) return true;
 		MethodInfo button = typeof(UIManager).GetMethod(word[0], BindingFlags.Instance | BindingFlags.Public, Type.EmptyTypes);
 		if (button == null || word.Length > 1) return false;
+		// The scene's in-game menu button also plays the menu's fade while the menu is open, as UIManager does with each call of it.
+		bool fade = word[0] == "ToggleInGameMenuVisibility";
+		if (fade && ui.ingame_menu_active) ui.ingame_menu_ui.SendMessage("OnClick");
 		manager.SendMessage(word[0]);
+		if (fade && ui.ingame_menu_active) ui.ingame_menu_ui.SendMessage("OnClick");
+		Frames(1);
 		return true;
 	}
 
-	// A slider moved by a person: its value changes, then its handler runs with it as the kit's current widget.
-	bool Slide(string handler, string name, float value)
+	// A slider moved by a person's finger: its value changes and the widget tells its handler.
+	static bool Slide(string name, float value)
 	{
 		GameObject slider = GameObject.Find(name);
 		if (slider == null) return Closed();
-		UIProgressBar.current = slider.GetComponent<UISlider>();
-		UIProgressBar.current.value = value;
-		manager.SendMessage(handler);
-		UIProgressBar.current = null;
+		slider.GetComponent<UISlider>().value = value;
 		return true;
 	}
 
@@ -194,12 +195,28 @@ public class Player
 		{
 			Tower tower = child.GetComponent<Tower>();
 			if (tower != null)
+			{
 				Console.WriteLine("tower {0}: {1}, owner {2}, at {3}, screen {4}", child.name, child.tag, tower.owner, Text(child.position),
 					Text(Camera.main.WorldToScreenPoint(child.position)));
+				MainTower main = child.GetComponent<MainTower>();
+				Console.WriteLine("tower {0} top: height {1:0.##}, scale {2:0.##}{3}", child.name, tower.spinning_top.transform.localPosition.y,
+					tower.spinning_top.transform.localScale.x, main == null ? "" : string.Format(", wind {0:0} degrees", main.wind.transform.localEulerAngles.z));
+				AudioSource sound = child.GetComponent<AudioSource>();
+				Console.WriteLine("tower {0} sound: {1}, played {2:0.##} s ago", child.name, sound.clip.name, sound.time);
+			}
 			else if (child.GetComponent<Wall>() != null)
 				walls[child.tag] = walls.TryGetValue(child.tag, out int n) ? n + 1 : 1;
 		}
 		foreach (KeyValuePair<string, int> w in walls) Console.WriteLine("walls {0}: {1}", w.Key, w.Value);
+		Console.WriteLine("ground: at {0}, ambient {1}", Text(turns.ground.transform.position), RenderSettings.ambientLight);
+		GameObject smoke = Scene.objects.Find(o => o.name == "fx_smoke");
+		Console.WriteLine("fx_smoke: {0}, under {1}", smoke.activeSelf ? "active" : "inactive", smoke.transform.parent == null ? "none" : smoke.transform.parent.name);
+		Console.WriteLine("fx_smoke_puff: scale {0:0.##}, fx_smoke emission rate {1:0.##}", Scene.objects.Find(o => o.name == "fx_smoke_puff").transform.localScale.x,
+			smoke.particleSystem.emissionRate);
+		Console.WriteLine("resolution: " + Scene.objects.Find(o => o.name == "resolution").GetComponent<GUIText>().text);
+		foreach (GameObject widget in Scene.objects)
+			if (widget.activeInHierarchy && widget.GetComponent<UISlider>() != null) Console.WriteLine("slider {0}: {1:0.###}", widget.name, widget.GetComponent<UISlider>().value);
+			else if (widget.activeInHierarchy && widget.GetComponent<UIPopupList>() != null) Console.WriteLine("list {0}: {1}", widget.name, widget.GetComponent<UIPopupList>().value);
 		AudioSource music = ui.musicplayer.GetComponent<AudioSource>();
 		Console.WriteLine("music: {0}, volume {1:0.###}, {2}", music.clip.name, music.volume, music.isPlaying ? "playing" : "paused");
 		Console.WriteLine("shadows {0}, antialiasing {1}, filtering {2}, listener volume {3:0.###}", ui.light1.shadows, QualitySettings.antiAliasing,

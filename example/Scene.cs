@@ -147,12 +147,16 @@ public static class Scene
 		ui.toggle_shadows = Toggle("toggle_shadows", ui.screen_options);
 		ui.toggle_antialiasing = Toggle("toggle_antialiasing", ui.screen_options);
 		ui.toggle_anisotropy = Toggle("toggle_anisotropy", ui.screen_options);
-		foreach (string kind in new[] { "main", "accent" })
+		// The sliders start at 0, the track list on the first track; each tells the Manager's handler of its values.
+		foreach (string kind in new[] { "Main", "Accent" })
 			foreach (string channel in new[] { "Red", "Green", "Blue" })
-				Make(kind + "_" + channel.ToLower(), ui.screen_customize.transform, channel + "Slider").AddComponent<UISlider>();
-		Make("main_volume", ui.screen_options.transform).AddComponent<UISlider>();
-		Make("music_volume", ui.screen_options.transform).AddComponent<UISlider>();
-		Make("track_list", ui.screen_options.transform).AddComponent<UIPopupList>();
+				Slider(kind.ToLower() + "_" + channel.ToLower(), ui.screen_customize, channel + "Slider", manager, "Set" + kind + "Color");
+		Slider("main_volume", ui.screen_options, null, manager, "SetMainVolume");
+		Slider("music_volume", ui.screen_options, null, manager, "SetMusicVolume");
+		UIPopupList tracks = Make("track_list", ui.screen_options.transform).AddComponent<UIPopupList>();
+		tracks.value = ui.clip1.name;
+		tracks.eventReceiver = manager;
+		tracks.functionName = "SetMusicTrack";
 
 		// The helper scripts: a pooled effect, the resolution readout and the screenshot taker.
 		GameObject effect = Make("fx_smoke");
@@ -216,6 +220,13 @@ public static class Scene
 		return go;
 	}
 
+	static void Slider(string name, GameObject screen, string tag, GameObject receiver, string handler)
+	{
+		UISlider slider = Make(name, screen.transform, tag).AddComponent<UISlider>();
+		slider.eventReceiver = receiver;
+		slider.functionName = handler;
+	}
+
 	// A tower flies over 0.3 s per unit of power on an arc as high as that time; main towers (owner 0 or 1) hold the start.
 	static GameObject TowerPrefab(string name, string tag, int layer, Material material, GameObject wall, int owner)
 	{
@@ -233,7 +244,8 @@ public static class Scene
 		tower.speed = 0.3f;
 		tower.wallsize = 1;
 		tower.graphics = Part("graphics", go, material, 0.5f);
-		tower.spinning_top = Part("spinning_top", go, material, 1.2f);
+		tower.spinning_top = Part("spinning_top", go, material, -0.2f);
+		tower.spinning_top.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
 		tower.spinning_top.AddComponent<RotateTop>();
 		tower.popsound = Clip("pop");
 		tower.landsound = Clip("land");

@@ -20,8 +20,12 @@ public abstract class Game
 		player = new Player();
 	}
 
-	// A new launch that finds what was saved.
-	protected void Relaunch() { player = new Player(); }
+	// The app quits, which saves the PlayerPrefs, and a new launch finds them.
+	protected void Relaunch()
+	{
+		PlayerPrefs.Save();
+		player = new Player();
+	}
 
 	protected void Run(params string[] lines) { foreach (string line in lines) player.Run(line); }
 

@@ -24,8 +24,8 @@ public class HelperTests : Game
 		Run("wait 0.5");
 		Assert.Equal(0.75f, puff.localScale.x, 1);
 		Assert.Equal(5f, puff.parent.gameObject.particleSystem.emissionRate, 0);
-		Run("wait 1.6", "toggle fx_smoke");
-		Assert.Equal(Vector3.one, puff.localScale);
+		Run("wait 1.6", "toggle fx_smoke", "wait 0.5");
+		Assert.Equal(0.75f, puff.localScale.x, 1);
 	}
 
 	[Fact]
@@ -60,12 +60,10 @@ public class HelperTests : Game
 	[Fact]
 	public void AMainTowerPlaysItsSoundAfterItsWait()
 	{
-		Run("ToggleTutorial", "PlayLocal", "StartQuickLocal", "wait 0.1");
+		Run("ToggleTutorial", "PlayLocal", "StartQuickLocal", "wait 0.9");
 		AudioSource sound = GameObject.Find("1").GetComponent<AudioSource>();
-		sound.Pause();
-		Run("wait 0.8");
-		Assert.False(sound.isPlaying);
+		Assert.True(sound.time > 0.8f);
 		Run("wait 0.2");
-		Assert.True(sound.isPlaying);
+		Assert.True(sound.time < 0.2f);
 	}
 }

@@ -230,6 +230,10 @@ public class LocalPlayTests : Game
 			shook |= turns.shaking;
 		}
 		Assert.True(shook);
+		// The aim leads the camera the way the shot goes: south for black.
+		player.Wait(3);
+		Aim("1", 0, 300);
+		Assert.True(Camera.main.transform.position.z < ui.camPositions[0].z);
 	}
 
 	[Fact]
@@ -249,22 +253,26 @@ public class LocalPlayTests : Game
 		Run("HideOptions");
 		Assert.False(ui.screen_options.activeSelf);
 		Relaunch();
+		Relaunch();
 		AudioSource music = ui.musicplayer.GetComponent<AudioSource>();
 		Assert.Equal(0.3f, music.volume);
 		Assert.Same(ui.clip3, music.clip);
 		Assert.Equal(0.7f, AudioListener.volume);
 		Assert.Equal(LightShadows.None, ui.light1.shadows);
 		Assert.Equal(AnisotropicFiltering.Disable, QualitySettings.anisotropicFiltering);
+		Run("ShowOptions");
+		Assert.Equal(0.3f, GameObject.Find("music_volume").GetComponent<UISlider>().value);
 	}
 
 	[Fact]
-	public void TheTrackListFirstShowsTheSavedTrack()
+	public void TheTrackListShowsTheSavedTrackAndTheFirstPickPlays()
 	{
 		PlayerPrefs.SetString("MusicTrack", "Kevin MacLeod - Basement Floor");
-		Run("ShowOptions", "SetMusicTrack ParadoxicIll - Further On");
+		Run("ShowOptions");
 		Assert.Equal("Kevin MacLeod - Basement Floor", GameObject.Find("track_list").GetComponent<UIPopupList>().value);
 		Run("SetMusicTrack ParadoxicIll - Further On");
 		Assert.Same(ui.clip3, ui.musicplayer.GetComponent<AudioSource>().clip);
+		Assert.Equal("ParadoxicIll - Further On", PlayerPrefs.GetString("MusicTrack"));
 	}
 
 	[Fact]
@@ -279,6 +287,10 @@ public class LocalPlayTests : Game
 		Assert.False(PlayerPrefs.HasKey("MainGreen"));
 		Run("HideCustomize");
 		Assert.False(ui.screen_customize.activeSelf);
+		Relaunch();
+		Run("ShowCustomize");
+		Assert.Equal(0.3f, GameObject.Find("main_red").GetComponent<UISlider>().value);
+		Assert.Equal(0.8f, GameObject.Find("main_green").GetComponent<UISlider>().value);
 	}
 
 	[Fact]
@@ -288,6 +300,7 @@ public class LocalPlayTests : Game
 		Shoot(0, 0, 1, 6);
 		Run("ToggleInGameMenuVisibility");
 		Assert.True(ui.ingame_menu_active);
+		Assert.Equal(1f, ui.ingame_menu_ui.GetComponent<TweenAlpha>().alpha);
 		Run("DisconnectFromGame", "wait 0.1");
 		Assert.Empty(turns.dynamics_container.transform);
 		Assert.False(ui.ingame_menu_active);

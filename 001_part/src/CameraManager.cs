@@ -157,7 +157,7 @@ public class CameraManager : MonoBehaviour
 			power = Mathf.SmoothDamp(power,firetowerscript.power,ref velocity3, smoothTime*1.5f);
 			point = Vector3.SmoothDamp(point, hit.point, ref velocity2, smoothTime*0.1f);
 			angle = new Vector2(firetowerscript.tower.transform.position.x, firetowerscript.tower.transform.position.z) 
-				+ new Vector2(point.x, point.z);
+				- new Vector2(point.x, point.z);
 			angle = angle.normalized;
 			
 			// On the first frame the projection starts at its target, so there is no slide in from

@@ -17,6 +17,7 @@ public class ScaleDown : MonoBehaviour
 	public void OnEnable () 
 	{
 		transform.localScale = Vector3.one;
+		timer = 0;
 	}
 	
 	public void Update () 

@@ -184,9 +184,6 @@ public class UIManager : MonoBehaviour
 		else
 		{
 			QualitySettings.anisotropicFiltering = AnisotropicFiltering.Disable;
-			// This writes the key back right after choosing Disable, so filtering comes back on at
-			// the next launch even when the user turned it off.
-			PlayerPrefs.SetString("Filtering","true");
 		}
 		
 		PlayerPrefs.Save();
@@ -1089,6 +1086,7 @@ public class UIManager : MonoBehaviour
 			}
 		}
 		print ( "here3" );
+		tracklist_initialized = true;
 		if ( mtrack == "Tony Bullard - Don't hurt me Jan Hammer" )
 		{
 			PlayerPrefs.SetString("MusicTrack",mtrack);

@@ -1,4 +1,4 @@
-// Stand-in for the UI widget kit: plain widgets holding what the scripts set and read. Nothing is drawn.
+// Stand-in for the UI widget kit: plain widgets holding what the scripts set and read; sliders and lists tell their receivers. Nothing is drawn.
 using UnityEngine;
 
 public class UILabel : MonoBehaviour
@@ -12,12 +12,45 @@ public class UISprite : MonoBehaviour
 	public Color color = new Color(1, 1, 1);
 }
 
-public class UIProgressBar : MonoBehaviour
+// A widget that tells its receiver (eventReceiver, by the message functionName), as the kit's current widget, of
+// its first value when it starts and of each later change. A change made by the handler itself tells nobody.
+public class UIValueWidget<W, V> : MonoBehaviour where W : UIValueWidget<W, V>
 {
-	// The widget whose change is being handled, set for the handler's call.
-	public static UIProgressBar current;
-	public float value;
+	public static W current;
+	public GameObject eventReceiver;
+	public string functionName;
+	V held;
+	bool started, telling;
+
+	public V value
+	{
+		get { return held; }
+		set
+		{
+			bool changed = !Equals(held, value);
+			held = value;
+			if (changed && started) Tell();
+		}
+	}
+
+	void Start()
+	{
+		started = true;
+		Tell();
+	}
+
+	void Tell()
+	{
+		if (telling || eventReceiver == null) return;
+		telling = true;
+		current = (W) this;
+		eventReceiver.SendMessage(functionName, SendMessageOptions.DontRequireReceiver);
+		current = null;
+		telling = false;
+	}
 }
+
+public class UIProgressBar : UIValueWidget<UIProgressBar, float> { }
 
 public class UISlider : UIProgressBar
 {
@@ -29,11 +62,7 @@ public class UIToggle : MonoBehaviour
 	public bool value;
 }
 
-public class UIPopupList : MonoBehaviour
-{
-	public static UIPopupList current;
-	public string value = "";
-}
+public class UIPopupList : UIValueWidget<UIPopupList, string> { }
 
 public class TweenAlpha : MonoBehaviour
 {

@@ -80,7 +80,10 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f;
 		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; }
+		double played;
+		// Seconds since the last Play: a clip here has no length, so the position never wraps.
+		public float time { get { return (float) (Time.now - played); } }
+		public void Play() { isPlaying = true; played = Time.now; }
 		public void Pause() { isPlaying = false; }
 	}
 

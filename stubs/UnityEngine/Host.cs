@@ -50,7 +50,7 @@ namespace UnityEngine
 			Random.generator = new System.Random(1);
 		}
 
-		// One frame: triggers, Start of behaviours not yet started, Update, coroutines, then destruction.
+		// One frame: Start of behaviours not yet started, triggers, Update, coroutines, then destruction.
 		public static void Step(float step)
 		{
 			Time.frameCount++;
@@ -65,13 +65,13 @@ namespace UnityEngine
 					b.enabled_sent = true;
 					Call(b, "OnEnable", null, false);
 				}
-			Physics.Triggers();
 			foreach (MonoBehaviour b in Live())
 				if (!b.started && b.go.live)
 				{
 					b.started = true;
 					Call(b, "Start", null, false);
 				}
+			Physics.Triggers();
 			foreach (MonoBehaviour b in Live())
 				if (b.started && b.go.live && !b.destroyed) Call(b, "Update", null, false);
 			foreach (Coroutine c in routines.ToArray())
