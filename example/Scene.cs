@@ -17,6 +17,7 @@ public static class Scene
 		GooglePlayGames.PlayGamesPlatform.Reset();
 		UnityEngine.Advertisements.Advertisement.game_id = null;
 		UnityEngine.Advertisements.Advertisement.video_ready = true;
+		GoogleMobileAds.Api.InterstitialAd.fill = true;
 		MultiPlayerManager.Instance = null;
 		InvitationManager.Instance.Clear();
 		Screen.width = 1080;

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -155,6 +156,33 @@ public class LocalPlayTests : Game
 	}
 
 	[Fact]
+	public void AHeadPieceLeftAsAStubOnAFreshEnemyWallLetsTheTurnPass()
+	{
+		Opening();
+		Shoot(4, -4, -2, 4.47f);
+		string head = turns.wallindex.ToString();
+		Shoot(5, 0.6f, 0.8f, 3);
+		Assert.Equal("RedStub", Wall(head));
+		Assert.Equal(1, turns.current_player);
+		Assert.Equal(turns.kill_array.length, turns.kill_array.Cast<object>().Distinct().Count());
+	}
+
+	[Fact]
+	public void AFlyingTowerHittingAnEnemyTowerBeforeItsFirstPieceDies()
+	{
+		StartLocal();
+		Shoot(0, 0, 1, 6);
+		Shoot(1, 0, -1, 6);
+		Shoot(3, 1, 0, 2);
+		// Black lands 1.7 north of red's tower 5, which then fires at it.
+		Shoot(4, 2, -0.3f, 2.02237f);
+		fire.Fire(5, new Vector3(0, 0, 1), 3);
+		player.Wait(0.5f);
+		Assert.False(GameObject.Find("7").GetComponent<Tower>().alive);
+		Assert.Equal(1, turns.current_player);
+	}
+
+	[Fact]
 	public void AFlyingTowerLandingOnAnEnemyWallDiesWithItsChain()
 	{
 		Opening();
@@ -208,6 +236,10 @@ public class LocalPlayTests : Game
 		Run("StartQuickLocal", "DismissEndScreen", "wait 0.5");
 		Assert.False(ui.message_rateapp.activeSelf);
 		Assert.Contains("interstitial shown YOUR_INTERSTITIAL_AD_UNIT_ID", Host.records);
+		Assert.True(ui.musicplayer.GetComponent<AudioSource>().isPlaying);
+		// No fill: the music comes back all the same.
+		GoogleMobileAds.Api.InterstitialAd.fill = false;
+		Run("StartQuickLocal", "DismissEndScreen", "wait 0.5");
 		Assert.True(ui.musicplayer.GetComponent<AudioSource>().isPlaying);
 	}
 

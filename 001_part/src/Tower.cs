@@ -286,7 +286,8 @@ public class Tower : MonoBehaviour{
 		if ((timer < 0.2f))
 			return;
 		print ("killing from tower");
-		// Kills from the last spawned piece; wallclone is null if no piece was laid.
-		wallclone.BroadcastMessage("Kill", true, SendMessageOptions.DontRequireReceiver);
+		// Kills from the last spawned piece, or the tower itself if no piece was laid yet.
+		if (wallclone) wallclone.BroadcastMessage("Kill", true, SendMessageOptions.DontRequireReceiver);
+		else StartCoroutine(Kill());
 	}
 }

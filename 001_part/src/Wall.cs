@@ -66,6 +66,7 @@ public class Wall : MonoBehaviour
 		if ((bool) manual_kill)
 		{
 			StartCoroutine( "Kill", true );
+			manual_kill = false;
 		}
 		// Two turn increments after creation, meaning one full round, the wall takes its owner's
 		// plain wall tag and loses the static look.
@@ -178,8 +179,9 @@ public class Wall : MonoBehaviour
 		}
 		if ((bool) check)
 		{
-			// A wall ignores its own chain neighbours and its tower.
-			if (((Component) this).gameObject.tag != "Stub" && ((Component) other).transform.gameObject != previous_sibling && ((Component) other).transform.gameObject != next_sibling && ((Component) other).transform.gameObject != start_parent && ((Component) other).transform.gameObject != parent)
+			// A wall ignores its own chain neighbours and its tower. Stubs and dying walls check
+			// nothing.
+			if (((Component) this).gameObject.tag != "RedStub" && ((Component) this).gameObject.tag != "BlackStub" && ((Component) this).gameObject.tag != "Disabled" && ((Component) other).transform.gameObject != previous_sibling && ((Component) other).transform.gameObject != next_sibling && ((Component) other).transform.gameObject != start_parent && ((Component) other).transform.gameObject != parent)
 			{
 				string hash = ((Component) other).gameObject.tag;
 				if (hash == "RedWallStatic")

@@ -186,6 +186,11 @@ public class UIManager : MonoBehaviour
 			QualitySettings.anisotropicFiltering = AnisotropicFiltering.Disable;
 		}
 		
+		if (  PlayerPrefs.HasKey("Antialiasing") )
+		{
+			QualitySettings.antiAliasing = 8;
+		}
+		
 		PlayerPrefs.Save();
 		
 		// Stops the screen dimming during long turns, since play may have no touch input for a
@@ -932,8 +937,7 @@ public class UIManager : MonoBehaviour
 		}
 		else
 		{
-			// 8 is the MSAA sample count. The Antialiasing key is never read at startup, so this
-			// setting lasts only for the session.
+			// 8 is the MSAA sample count.
 			QualitySettings.antiAliasing = 8;
 			PlayerPrefs.SetString("Antialiasing","true");
 		}
@@ -1252,8 +1256,8 @@ public class UIManager : MonoBehaviour
 	
 	/// <summary>
 	/// A Unity Ads video is tried first. Otherwise an AdMob interstitial is loaded and polled every
-	/// 0.1 s. Music pauses in both paths and comes back through resultCallback or HandleAdClosed.
-	/// If the interstitial never loads, the loop never ends and the music stays paused.
+	/// 0.1 s. Music pauses in both paths and comes back through resultCallback or HandleAdClosed,
+	/// or when the interstitial fails to load.
 	/// </summary>
 	public IEnumerator ShowInterstitial()
     {
@@ -1279,13 +1283,21 @@ public class UIManager : MonoBehaviour
 		            new GoogleMobileAds.Api.InterstitialAd("YOUR_INTERSTITIAL_AD_UNIT_ID");
 					
 					interstitial.AdClosed += HandleAdClosed;
+					bool failed = false;
+					interstitial.AdFailedToLoad += (sender, args) => failed = true;
 					
 		        AdRequest request =new AdRequest.Builder().Build();
 		        interstitial.LoadAd(request);
 		        print("trying to show ad");
-		        while ( ! interstitial.IsLoaded() )
+		        while ( ! interstitial.IsLoaded() && ! failed )
 				{
 					yield return new WaitForSeconds(0.1f);
+				}
+				if ( failed )
+				{
+					interstitial.Destroy();
+					mplayer.Play();
+					yield break;
 				}
 				print("showing ad");
 				
@@ -1297,6 +1309,7 @@ public class UIManager : MonoBehaviour
 	 public void HandleAdClosed(object sender, System.EventArgs args)
     {
         MonoBehaviour.print("HandleAdLoaded event received.");
+        ((GoogleMobileAds.Api.InterstitialAd) sender).Destroy();
         AudioSource mplayer = musicplayer.GetComponent<AudioSource>();
         mplayer.Play();
     }

@@ -29,12 +29,20 @@ namespace GoogleMobileAds.Api
 
 	public class InterstitialAd
 	{
+		// A test may leave the interstitials unfilled, as with no network: they then fail to load.
+		public static bool fill = true;
 		string unit;
 		bool loaded;
 		public event EventHandler<EventArgs> AdClosed;
+		public event EventHandler<EventArgs> AdFailedToLoad;
 		public InterstitialAd(string adUnitId) { unit = adUnitId; }
-		public void LoadAd(AdRequest request) { loaded = true; }
+		public void LoadAd(AdRequest request)
+		{
+			loaded = fill;
+			if (!fill && AdFailedToLoad != null) AdFailedToLoad(this, EventArgs.Empty);
+		}
 		public bool IsLoaded() { return loaded; }
+		public void Destroy() { Host.Record("interstitial gone " + unit); }
 		// Shown, then closed at once, as by a person closing it.
 		public void Show()
 		{
