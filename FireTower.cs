@@ -160,8 +160,6 @@ public class FireTower : MonoBehaviour
             drag_circle.transform.localScale = new Vector3( ((maxdistance*2)*power), 0.4263864f, 
 			                                               ((maxdistance*2)*power));
 			
-			float powerv = Mathf.Floor(power*8);
-			
 			drawbackline.transform.localScale = new Vector3(distance/20, 0.1f-0.08f*(power),0.2f);
 			
 			AudioSource asd = Camera.main.GetComponent(typeof(AudioSource)) as AudioSource;

@@ -31,8 +31,7 @@ public class RotateTop : MonoBehaviour
 			                                      selected_factor * 0.15f + factor * 0.1f,
 			                                      transform.localPosition.z);
 			// Upsize top
-			Vector3 asd = new Vector3(0.7f + factor*0.4f,0.7f + factor*0.4f,0.7f + factor*0.4f);
-			transform.localScale = asd;
+			transform.localScale = new Vector3(0.7f + factor*0.4f,0.7f + factor*0.4f,0.7f + factor*0.4f);
 		}
 		
 		// Reduce damage over time

@@ -44,13 +44,13 @@ public class Tower : MonoBehaviour{
 		connections_array = new Array();
 		wallclone_array = new Array();
 		firetower = (FireTower) GameObject.FindWithTag("Manager").GetComponent("FireTower");
-		ps = (GameObject) GameObject.Find("ps_tower_land");
+		ps = GameObject.Find("ps_tower_land");
 		if (spinning_top) topscript = (RotateTop) spinning_top.GetComponent("RotateTop");
-		ps2 = (GameObject) GameObject.Find("ps_tower_kill");
-		ps3 = (GameObject) GameObject.Find("ps_tower_kill_smoke");
-		ps4 = (GameObject) GameObject.Find("ps_tower_kill_black");
-		ps5 = (GameObject) GameObject.Find("ps_tower_kill_debris");
-		ps6 = (GameObject) GameObject.Find("ps_tower_kill_scorch");
+		ps2 = GameObject.Find("ps_tower_kill");
+		ps3 = GameObject.Find("ps_tower_kill_smoke");
+		ps4 = GameObject.Find("ps_tower_kill_black");
+		ps5 = GameObject.Find("ps_tower_kill_debris");
+		ps6 = GameObject.Find("ps_tower_kill_scorch");
 		pool = (ObjectPool) GameObject.FindWithTag("Manager").GetComponent(typeof(ObjectPool));
 		audio.clip = popsound;
 		audio.Play();
@@ -166,7 +166,7 @@ public class Tower : MonoBehaviour{
 
 	public virtual IEnumerator EnableWalls () {
 		Wall wallscript = null;
-		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator((object) wallclone_array);
+		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(wallclone_array);
 		while (enumerator.MoveNext()) {
 			GameObject wall = (GameObject) enumerator.Current;
 			yield return new WaitForSeconds(.1f);
@@ -193,7 +193,7 @@ public class Tower : MonoBehaviour{
 
 	public virtual void DestroyWalls () {
 		Wall wallscript = null;
-		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator((object) wallclone_array);
+		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(wallclone_array);
 		while (enumerator.MoveNext()) {
 			GameObject wall = (GameObject) enumerator.Current;
 			if (wall){
@@ -205,7 +205,7 @@ public class Tower : MonoBehaviour{
 	}
 	
 	public virtual void HardenWalls () {
-		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator((object) wallclone_array);
+		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(wallclone_array);
 		while (enumerator.MoveNext()) {
 			GameObject wall = (GameObject) enumerator.Current;
 			// Disabled pieces and stubs keep their tags; only live flying pieces become static.
@@ -265,7 +265,7 @@ public class Tower : MonoBehaviour{
 			}
 			// Brief delay so the explosion shows before connected walls die.
 			yield return new WaitForSeconds(.2f);
-			IEnumerator enumerator2 = UnityRuntimeServices.GetEnumerator((object) connections_array);
+			IEnumerator enumerator2 = UnityRuntimeServices.GetEnumerator(connections_array);
 			while (enumerator2.MoveNext()) {
 				GameObject wallpiece = (GameObject) enumerator2.Current;
 				if (wallpiece){

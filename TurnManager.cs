@@ -30,28 +30,27 @@ public class TurnManager : MonoBehaviour
 	public int selected_tower_id = 0;
 	public float power = 0f;
 	public float timeleft = 0f;
-	public Vector3 angle = default(Vector3);
+	public Vector3 angle;
 	public FireTower firetowerscript;
 	public bool local = true;
 	public GameObject dynamics_container;
 	private Vector3 cam_beforeshake = Vector3.zero;
 	public bool shaking = false;
-	public Array kill_array = default(Array);
+	public Array kill_array;
 	public int wallindex = 0;
 	public GameObject black_label;
 	public GameObject red_label;
 	public GameObject ground;
 	public Material groundmaterial;
 	public GameObject red_main_prefab;
-	public Vector3 red_start_pos = default(Vector3);
+	public Vector3 red_start_pos;
 	public GameObject black_main_prefab;
-	public Vector3 black_start_pos = default(Vector3);
+	public Vector3 black_start_pos;
 	public bool ui_active = true;
 	public object ambient;
 	public float hueshift = 0f;
 	public bool playing = false;
 	public float deltaT = 0f;
-	public TurnManager() {}
 	public virtual void Start()
 	{
 		ambient = RenderSettings.ambientLight;
@@ -65,8 +64,7 @@ public class TurnManager : MonoBehaviour
 	{
 		float VSU = (V * S) * Mathf.Cos(((H * Mathf.PI) / 180f));
 		float VSW = (V * S) * Mathf.Sin(((H * Mathf.PI) / 180f));
-		Color color = new Color();
-		Color ret = color;
+		Color ret = new Color();
 		ret.r = (((((0.299f * V) + (0.701f * VSU)) + (0.168f * VSW)) * col.r) + ((((0.587f * V) - (0.587f * VSU)) + (0.33f * VSW)) * col.g)) + ((((0.114f * V) - (0.114f * VSU)) - (0.497f * VSW)) * col.b);
 		ret.g = (((((0.299f * V) - (0.299f * VSU)) - (0.328f * VSW)) * col.r) + ((((0.587f * V) + (0.413f * VSU)) + (0.035f * VSW)) * col.g)) + ((((0.114f * V) - (0.114f * VSU)) + (0.292f * VSW)) * col.b);
 		ret.b = (((((0.299f * V) - (0.3f * VSU)) + (1.25f * VSW)) * col.r) + ((((0.587f * V) - (0.588f * VSU)) - (1.05f * VSW)) * col.g)) + ((((0.114f * V) + (0.886f * VSU)) - (0.203f * VSW)) * col.b);
@@ -85,24 +83,14 @@ public class TurnManager : MonoBehaviour
 		kill_array = new Array();
 		// Wall numbering restarts at 16000 each match, and ResetGame repeats this.
 		wallindex = 16000;
-		float newx = (Random.value * 2f - 1f) * 20f;
-		Vector3 vect2 = ground.transform.position;
-		Vector3 temp2 = vect2;
-		float temp3;
-		vect2.x = newx;
-		Vector3 temp4 = vect2;
-		ground.transform.position = temp4;
-		temp3 = 100f + (Random.value * 2f - 1f) * 20f;
-		Vector3 vect3 = ground.transform.position;
+		Vector3 ground_position = ground.transform.position;
+		ground_position.x = (Random.value * 2f - 1f) * 20f;
 		// The ground offset is x in [-20, 20] and z in [80, 120], centred on 100; y keeps its
 		// scene value.
-		Vector3 temp5 = vect3;
-		float temp6;
-		vect3.z = temp6 = temp3;
-		Vector3 temp7 = vect3;
-		ground.transform.position = temp7;
-		groundmaterial.SetFloat("_Factor", (float) Random.Range(0.03f, 0.35f));
-		groundmaterial.SetFloat("_Factor2", (float) Random.Range(0.08f, 0.45f));
+		ground_position.z = 100f + (Random.value * 2f - 1f) * 20f;
+		ground.transform.position = ground_position;
+		groundmaterial.SetFloat("_Factor", Random.Range(0.03f, 0.35f));
+		groundmaterial.SetFloat("_Factor2", Random.Range(0.08f, 0.45f));
 		// The ambient colour saved in Start is the base every match, so hue shifts never
 		// accumulate across games. Hue is 0 to 180 degrees, saturation 0.8 to 1.5, value 0.8 to
 		// 1.2.
@@ -112,7 +100,7 @@ public class TurnManager : MonoBehaviour
 		current_player = 0;
 		current_tag = "Red";
 		tower_prefab = red_tower_prefab;
-		firetowerscript = (FireTower)((Component) this).gameObject.GetComponent(typeof(FireTower));
+		firetowerscript = (FireTower) gameObject.GetComponent(typeof(FireTower));
 		// The two main prefabs spawned above, named "0" and "1", count as towers already created.
 		firetowerscript.towers_created = 2;
 		firetowerscript.tower_marker.transform.position = new Vector3(100f, 100f, 100f);
@@ -125,9 +113,9 @@ public class TurnManager : MonoBehaviour
 	
 	public virtual IEnumerator InitialShake()
 	{
-		yield return new WaitForSeconds((float)1.66);
+		yield return new WaitForSeconds(1.66f);
 		ShakeCam(-1);
-		yield return new WaitForSeconds((float)0.33);
+		yield return new WaitForSeconds(0.33f);
 		ShakeCam(0);
 	}
 
@@ -183,12 +171,12 @@ public class TurnManager : MonoBehaviour
 	/// </summary>
 	public virtual void EndTurn()
 	{
-		if ((bool) game_over)
+		if (game_over)
 		{
 			tower_fired = true;
 			return;
 		}
-		if (!(bool) local)
+		if (!local)
 		{
 			if (!tower_fired)
 			{
@@ -211,14 +199,14 @@ public class TurnManager : MonoBehaviour
 		{
 			if (tower_fired || timeleft <= 0)
 			{
-				if (!(bool) local)
+				if (!local)
 				{
-					if (!(bool) multi_turn_sent)
+					if (!multi_turn_sent)
 					{
 						// Asks the network layer to send this turn once; multi_turn_sent stops it
 						// being sent again.
 						multi_end_turn = true;
-						if (!(bool) multi_turn_sent)
+						if (!multi_turn_sent)
 						{
 							can_end_turn = false;
 						}
@@ -227,11 +215,11 @@ public class TurnManager : MonoBehaviour
 			}
 		}
 		// Locally, a timeout ends the turn on this call instead of waiting for the arming call.
-		if (timeleft <= 0f && (bool) local)
+		if (timeleft <= 0f && local)
 		{
 			can_end_turn = true;
 		}
-		if (!(bool) can_end_turn)
+		if (!can_end_turn)
 		{
 			can_end_turn = true;
 			return;
@@ -253,11 +241,11 @@ public class TurnManager : MonoBehaviour
 			current_tag = "Red";
 			tower_prefab = red_tower_prefab;
 		}
-		if ((bool) multi_turn_sent)
+		if (multi_turn_sent)
 		{
 			multi_turn_sent = false;
 		}
-		if ((bool) local)
+		if (local)
 		{
 			timeleft = 45f;
 		}
@@ -270,7 +258,7 @@ public class TurnManager : MonoBehaviour
 	public virtual IEnumerator GameEnd( int player_defeated )
 	{
 		print("wasd");
-		yield return new WaitForSeconds((float)1);
+		yield return new WaitForSeconds(1f);
 		if (player_defeated == 0)
 		{
 			winner = 1;
@@ -280,9 +268,9 @@ public class TurnManager : MonoBehaviour
 			winner = 0;
 		}
 		game_over = true;
-		if (current_player == my_id && !(bool) local)
+		if (current_player == my_id && !local)
 		{
-			if (!(bool) multi_turn_sent)
+			if (!multi_turn_sent)
 			{
 				multi_end_turn = true;
 			}
@@ -301,7 +289,7 @@ public class TurnManager : MonoBehaviour
 			current_tag = "Red";
 			tower_prefab = red_tower_prefab;
 		}
-		if ((bool) multi_turn_sent)
+		if (multi_turn_sent)
 		{
 			multi_turn_sent = false;
 		}
@@ -321,7 +309,7 @@ public class TurnManager : MonoBehaviour
 		// is not a problem here.
 		foreach ( Transform child in dynamics_container.transform )
 		{
-			Object.Destroy(((Component) child).gameObject);
+			Object.Destroy(child.gameObject);
 		}
 		playing = false;
 		deltaT = 0f;
@@ -335,21 +323,21 @@ public class TurnManager : MonoBehaviour
 	{
 		if (type == -1)
 		{
-			if (!(bool) shaking)
+			if (!shaking)
 			{
 				StartCoroutine( "ShakeTiny" );
 			}
 		}
 		if (type == 0)
 		{
-			if (!(bool) shaking)
+			if (!shaking)
 			{
 				StartCoroutine( "ShakeSmall" );
 			}
 		}
 		if (type == 1)
 		{
-			if (!(bool) shaking)
+			if (!shaking)
 			{
 				StartCoroutine( "ShakeMedium" );
 			}
@@ -360,17 +348,17 @@ public class TurnManager : MonoBehaviour
 	{
 		float timer = 0;
 		shaking = true;
-		cam_beforeshake = ((Component) Camera.main).transform.position;
-		((Component) Camera.main).transform.position = ((Component) Camera.main).transform.position - new Vector3((float)0, (float)0, (float)0.1);
+		cam_beforeshake = Camera.main.transform.position;
+		Camera.main.transform.position = Camera.main.transform.position - new Vector3(0, 0, 0.1f);
 		// The Lerp factor timer * 10 reaches 1 after 0.1 s. The position is then snapped back, so
 		// a long frame still ends exactly at the start point.
 		while (timer < 0.1f)
 		{
-			((Component) Camera.main).transform.position = Vector3.Lerp(((Component) Camera.main).transform.position, cam_beforeshake, timer * 10f);
+			Camera.main.transform.position = Vector3.Lerp(Camera.main.transform.position, cam_beforeshake, timer * 10f);
 			timer += Time.deltaTime;
 			yield return null;
 		}
-		((Component) Camera.main).transform.position = cam_beforeshake;
+		Camera.main.transform.position = cam_beforeshake;
 		cam_beforeshake = Vector3.zero;
 		shaking = false;
 		yield break;
@@ -380,15 +368,15 @@ public class TurnManager : MonoBehaviour
 	{
 		float timer = 0;
 		shaking = true;
-		cam_beforeshake = ((Component) Camera.main).transform.position;
-		((Component) Camera.main).transform.position = ((Component) Camera.main).transform.position + Random.insideUnitSphere * 0.3f;
+		cam_beforeshake = Camera.main.transform.position;
+		Camera.main.transform.position = Camera.main.transform.position + Random.insideUnitSphere * 0.3f;
 		while (timer < 0.1f)
 		{
-			((Component) Camera.main).transform.position = Vector3.Lerp(((Component) Camera.main).transform.position, cam_beforeshake, timer * 10f);
+			Camera.main.transform.position = Vector3.Lerp(Camera.main.transform.position, cam_beforeshake, timer * 10f);
 			timer += Time.deltaTime;
 			yield return null;
 		}
-		((Component) Camera.main).transform.position = cam_beforeshake;
+		Camera.main.transform.position = cam_beforeshake;
 		cam_beforeshake = Vector3.zero;
 		shaking = false;
 		yield break;
@@ -398,15 +386,15 @@ public class TurnManager : MonoBehaviour
 	{
 		float timer = 0;
 		shaking = true;
-		cam_beforeshake = ((Component) Camera.main).transform.position;
-		((Component) Camera.main).transform.position = ((Component) Camera.main).transform.position + Random.insideUnitSphere * 0.6f;
+		cam_beforeshake = Camera.main.transform.position;
+		Camera.main.transform.position = Camera.main.transform.position + Random.insideUnitSphere * 0.6f;
 		while (timer < 0.1f)
 		{
-			((Component) Camera.main).transform.position = Vector3.Lerp(((Component) Camera.main).transform.position, cam_beforeshake, timer * 10f);
+			Camera.main.transform.position = Vector3.Lerp(Camera.main.transform.position, cam_beforeshake, timer * 10f);
 			timer += Time.deltaTime;
 			yield return null;
 		}
-		((Component) Camera.main).transform.position = cam_beforeshake;
+		Camera.main.transform.position = cam_beforeshake;
 		cam_beforeshake = Vector3.zero;
 		shaking = false;
 		yield break;

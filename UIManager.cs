@@ -907,9 +907,9 @@ public class UIManager : MonoBehaviour
 		UIToggle shadows_toggle = toggle_shadows.GetComponent("UIToggle") as UIToggle;
 		// Toggles show whether each key exists, matching how Start and the Toggle methods read
 		// them.
-		shadows_toggle.value = ( PlayerPrefs.HasKey("Shadows") ) ? true : false;
+		shadows_toggle.value = PlayerPrefs.HasKey("Shadows");
 		UIToggle anisotropy_toggle = toggle_anisotropy.GetComponent("UIToggle") as UIToggle;
-		anisotropy_toggle.value = ( PlayerPrefs.HasKey("Filtering") ) ? true : false;
+		anisotropy_toggle.value = PlayerPrefs.HasKey("Filtering");
 	}
 	
 	public void ToggleShadows()
@@ -1512,7 +1512,7 @@ public class UIManager : MonoBehaviour
 	{
 		// menu_active flips with each call and the menu's tween receives one OnClick, so the two
 		// stay paired.
-		menu_active = ( menu_active ) ? false : true;
+		menu_active = ! menu_active;
 		menu_ui.SendMessage("OnClick");
 	}
 	
@@ -1547,7 +1547,6 @@ public class UIManager : MonoBehaviour
 			// Setup must come before any invitation is read, so pending invitations are picked up
 			// when entering the online screen.
 			InvitationManager.Instance.Setup();
-			Invitation inv = InvitationManager.Instance.Invitation;
 		}
 	}
 }

@@ -13,7 +13,7 @@ public class Wall : MonoBehaviour
 	public GameObject parent;
 	public GameObject previous_sibling;
 	public GameObject next_sibling;
-	public Vector3 rest_position = default(Vector3);
+	public Vector3 rest_position;
 	public int owner = 0;
 	public int turn_created = 0;
 	public bool manual_kill = false;
@@ -22,7 +22,7 @@ public class Wall : MonoBehaviour
 	public Material normal_mat;
 	public GameObject graphics;
 	public GameObject emitter;
-	private Vector3 initial_position = default(Vector3);
+	private Vector3 initial_position;
 	private TurnManager manager;
 	public bool alive = true;
 	public bool firstchild = false;
@@ -33,11 +33,10 @@ public class Wall : MonoBehaviour
 	private GameObject ps5;
 	private GameObject ps6;
 	private bool kill_particle_fired = false;
-	private ObjectPool pool = default(ObjectPool);
+	private ObjectPool pool;
 	public AudioClip popsound;
 	public AudioClip landsound;
 	public AudioClip killsound;
-	public Wall() {}
 	public virtual void Start()
 	{
 		ps = GameObject.Find("ps_wall_land");
@@ -46,16 +45,16 @@ public class Wall : MonoBehaviour
 		ps4 = GameObject.Find("ps_wall_kill_black");
 		ps5 = GameObject.Find("ps_wall_kill_debris");
 		ps6 = GameObject.Find("ps_wall_dead_smoke");
-		((Component) this).audio.clip = popsound;
-		((Component) this).audio.Play();
+		audio.clip = popsound;
+		audio.Play();
 		// The first segment links back to itself, which marks the head of the chain. Kill uses
 		// this to leave a stub instead of destroying it.
-		if (!((bool) previous_sibling))
+		if (!previous_sibling)
 		{
-			previous_sibling = ((Component) this).gameObject;
+			previous_sibling = gameObject;
 			firstchild = true;
 		}
-		if (!((bool) next_sibling))
+		if (!next_sibling)
 		{
 			next_sibling = parent;
 		}
@@ -63,24 +62,24 @@ public class Wall : MonoBehaviour
 	
 	public virtual void Update()
 	{
-		if ((bool) manual_kill)
+		if (manual_kill)
 		{
 			StartCoroutine( "Kill", true );
 			manual_kill = false;
 		}
 		// Two turn increments after creation, meaning one full round, the wall takes its owner's
 		// plain wall tag and loses the static look.
-		if ((float) manager.turncounter == turn_created + 2f)
+		if (manager.turncounter == turn_created + 2f)
 		{
-			if (!(bool) disabled_a)
+			if (!disabled_a)
 			{
 				if (owner == 0)
 				{
-					((Component) this).gameObject.tag = "RedWall";
+					gameObject.tag = "RedWall";
 				}
 				if (owner == 1)
 				{
-					((Component) this).gameObject.tag = "BlackWall";
+					gameObject.tag = "BlackWall";
 				}
 				graphics.renderer.material = normal_mat;
 				emitter.particleSystem.Stop();
@@ -95,28 +94,28 @@ public class Wall : MonoBehaviour
 	public virtual IEnumerator Fall()
 	{
 		manager = (TurnManager) GameObject.FindWithTag("Manager").GetComponent( typeof(TurnManager) );
-		initial_position = ((Component) this).transform.position;
+		initial_position = transform.position;
 		float t = 0f;
-		if ((bool) alive)
+		if (alive)
 		{
 			while (t < 1f)
 			{
-				if ((bool) alive)
+				if (alive)
 				{
 					// Holds the turn open while the wall is moving.
 					manager.can_end_turn = false;
-					((Component) this).transform.position = Vector3.Lerp(initial_position, rest_position, t);
+					transform.position = Vector3.Lerp(initial_position, rest_position, t);
 					t += Time.deltaTime;
 				}
 				yield return null;
 			}
 		}
-		if ((bool) alive)
+		if (alive)
 		{
 			ps.transform.position = rest_position;
 			ps.particleSystem.Emit(1);
-			((Component) this).audio.clip = landsound;
-			((Component) this).audio.Play();
+			audio.clip = landsound;
+			audio.Play();
 		}
 		else
 		{
@@ -129,36 +128,33 @@ public class Wall : MonoBehaviour
 		}
 		if (parent == null)
 		{
-			parent = ((Component) this).gameObject;
+			parent = gameObject;
 		}
 		if (next_sibling == null)
 		{
-			next_sibling = ((Component) this).gameObject;
+			next_sibling = gameObject;
 		}
 		if (previous_sibling == null)
 		{
 			previous_sibling = next_sibling;
 		}
-		if ((bool) ((Component) this).gameObject && next_sibling == parent && (bool) previous_sibling && (bool) parent)
+		if (gameObject && next_sibling == parent && previous_sibling && parent)
 		{
 			// Measures how far this last segment overshoots its gap to the previous sibling
 			// compared with the tower's final target. It then pulls the segment back by 0.45 of
 			// that and shortens its z scale by 1.5 times it. For example, factor 0.2 moves it 0.09
 			// back and sets the scale to 0.7.
-			float factor = Vector3.Distance(previous_sibling.transform.position, ((Component) this).transform.position) - 0.3f - (Vector3.Distance(((Tower)parent.GetComponent(typeof(Tower))).final_target, ((Component) this).transform.position) - 0.45f);
-			((Component) this).transform.position = ((Component) this).transform.position - ((Component) this).transform.forward * factor * 0.45f;
-			Vector3 vect = ((Component) this).transform.localScale;
-			Vector3 temp = vect;
-			float temp2;
-			vect.z = temp2 = 1f - factor * 1.5f;
-			Vector3 temp3 = vect;
-			((Component) this).transform.localScale = temp3;
+			float factor = Vector3.Distance(previous_sibling.transform.position, transform.position) - 0.3f - (Vector3.Distance(((Tower)parent.GetComponent(typeof(Tower))).final_target, transform.position) - 0.45f);
+			transform.position = transform.position - transform.forward * factor * 0.45f;
+			Vector3 scale = transform.localScale;
+			scale.z = 1f - factor * 1.5f;
+			transform.localScale = scale;
 		}
 	}
 	
 	public virtual void Harden()
 	{
-		if ((bool) alive)
+		if (alive)
 		{
 			graphics.renderer.material = static_mat;
 			emitter.particleSystem.Play();
@@ -169,40 +165,35 @@ public class Wall : MonoBehaviour
 	{
 		if (parent == null)
 		{
-			parent = ((Component) this).gameObject;
+			parent = gameObject;
 		}
-		bool check = false;
 		// Walls already tagged static for their owner are skipped.
-		if (((Component) this).gameObject.tag != "RedWallStatic" && owner == 0 || ((Component) this).gameObject.tag != "BlackWallStatic" && owner == 1)
-		{
-			check = true;
-		}
-		if ((bool) check)
+		if (gameObject.tag != "RedWallStatic" && owner == 0 || gameObject.tag != "BlackWallStatic" && owner == 1)
 		{
 			// A wall ignores its own chain neighbours and its tower. Stubs and dying walls check
 			// nothing.
-			if (((Component) this).gameObject.tag != "RedStub" && ((Component) this).gameObject.tag != "BlackStub" && ((Component) this).gameObject.tag != "Disabled" && ((Component) other).transform.gameObject != previous_sibling && ((Component) other).transform.gameObject != next_sibling && ((Component) other).transform.gameObject != start_parent && ((Component) other).transform.gameObject != parent)
+			if (gameObject.tag != "RedStub" && gameObject.tag != "BlackStub" && gameObject.tag != "Disabled" && other.transform.gameObject != previous_sibling && other.transform.gameObject != next_sibling && other.transform.gameObject != start_parent && other.transform.gameObject != parent)
 			{
-				string hash = ((Component) other).gameObject.tag;
+				string hash = other.gameObject.tag;
 				if (hash == "RedWallStatic")
 				{
 					StartCoroutine( "Kill", false );
-					manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+					manager.kill_array.Push(gameObject.name);
 				}
 				else
 				{
 					if (hash == "BlackWallStatic")
 					{
-						manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+						manager.kill_array.Push(gameObject.name);
 						StartCoroutine( "Kill", false );
 					}
 					else
 					{
 						if (hash == "RedWall")
 						{
-							if (((Component) this).gameObject.tag == "RedWallFlying")
+							if (gameObject.tag == "RedWallFlying")
 							{
-								manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+								manager.kill_array.Push(gameObject.name);
 								StartCoroutine( "Kill", false );
 							}
 						}
@@ -210,9 +201,9 @@ public class Wall : MonoBehaviour
 						{
 							if (hash == "BlackWall")
 							{
-								if (((Component) this).gameObject.tag == "BlackWallFlying")
+								if (gameObject.tag == "BlackWallFlying")
 								{
-									manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+									manager.kill_array.Push(gameObject.name);
 									StartCoroutine( "Kill", false );
 								}
 							}
@@ -220,9 +211,9 @@ public class Wall : MonoBehaviour
 							{
 								if (hash == "RedWallFlying")
 								{
-									if (((Component) this).gameObject.tag == "BlackWall")
+									if (gameObject.tag == "BlackWall")
 									{
-										manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+										manager.kill_array.Push(gameObject.name);
 										StartCoroutine( "Kill", false );
 									}
 								}
@@ -230,9 +221,9 @@ public class Wall : MonoBehaviour
 								{
 									if (hash == "BlackWallFlying")
 									{
-										if (((Component) this).gameObject.tag == "RedWall")
+										if (gameObject.tag == "RedWall")
 										{
-											manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+											manager.kill_array.Push(gameObject.name);
 											StartCoroutine( "Kill", false );
 										}
 									}
@@ -240,9 +231,9 @@ public class Wall : MonoBehaviour
 									{
 										if (hash == "Black")
 										{
-											if (((Component) this).gameObject.tag == "RedWallFlying" || ((Component) this).gameObject.tag == "BlackWallFlying")
+											if (gameObject.tag == "RedWallFlying" || gameObject.tag == "BlackWallFlying")
 											{
-												manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+												manager.kill_array.Push(gameObject.name);
 												StartCoroutine( "Kill", false );
 											}
 										}
@@ -250,9 +241,9 @@ public class Wall : MonoBehaviour
 										{
 											if (hash == "Red")
 											{
-												if (((Component) this).gameObject.tag == "RedWallFlying" || ((Component) this).gameObject.tag == "BlackWallFlying")
+												if (gameObject.tag == "RedWallFlying" || gameObject.tag == "BlackWallFlying")
 												{
-													manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+													manager.kill_array.Push(gameObject.name);
 													StartCoroutine( "Kill", false );
 												}
 											}
@@ -263,12 +254,12 @@ public class Wall : MonoBehaviour
 													// A flying tower is hit only after its timer passes
 													// 0.2 s, which keeps it from being destroyed as it
 													// launches.
-													if (!(((Tower)((Component) other).gameObject.GetComponent(typeof(Tower))).timer <= 0.2f))
+													if (!(((Tower)other.gameObject.GetComponent(typeof(Tower))).timer <= 0.2f))
 													{
 														print("killing tower");
-														if ((bool) ((Tower)((Component) other).gameObject.GetComponent(typeof(Tower))).alive)
+														if (((Tower)other.gameObject.GetComponent(typeof(Tower))).alive)
 														{
-															((Component) other).gameObject.BroadcastMessage("KillFromTower", SendMessageOptions.DontRequireReceiver);
+															other.gameObject.BroadcastMessage("KillFromTower", SendMessageOptions.DontRequireReceiver);
 														}
 													}
 												}
@@ -276,12 +267,12 @@ public class Wall : MonoBehaviour
 												{
 													if (hash == "RedFlying")
 													{
-														if (!(((Tower)((Component) other).gameObject.GetComponent(typeof(Tower))).timer <= 0.2f))
+														if (!(((Tower)other.gameObject.GetComponent(typeof(Tower))).timer <= 0.2f))
 														{
 															print("killing tower");
-															if ((bool) ((Tower)((Component) other).gameObject.GetComponent(typeof(Tower))).alive)
+															if (((Tower)other.gameObject.GetComponent(typeof(Tower))).alive)
 															{
-																((Component) other).gameObject.BroadcastMessage("KillFromTower", SendMessageOptions.DontRequireReceiver);
+																other.gameObject.BroadcastMessage("KillFromTower", SendMessageOptions.DontRequireReceiver);
 															}
 														}
 													}
@@ -295,9 +286,9 @@ public class Wall : MonoBehaviour
 														{
 															if (hash == "RedStub")
 															{
-																if (((Component) this).gameObject.tag == "RedWallFlying")
+																if (gameObject.tag == "RedWallFlying")
 																{
-																	manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+																	manager.kill_array.Push(gameObject.name);
 																	StartCoroutine( "Kill", false );
 																}
 															}
@@ -305,9 +296,9 @@ public class Wall : MonoBehaviour
 															{
 																if (hash == "BlackStub")
 																{
-																	if (((Component) this).gameObject.tag == "BlackWallFlying")
+																	if (gameObject.tag == "BlackWallFlying")
 																	{
-																		manager.kill_array.Push(((Object) ((Component) this).gameObject).name);
+																		manager.kill_array.Push(gameObject.name);
 																		StartCoroutine( "Kill", false );
 																	}
 																}
@@ -333,10 +324,9 @@ public class Wall : MonoBehaviour
 	/// </summary>
 	public virtual IEnumerator Kill( bool force  )
 	{
-		bool check = true;
-		if (!(bool) disabled_a)
+		if (!disabled_a)
 		{
-			((Component) this).gameObject.tag = "Disabled";
+			gameObject.tag = "Disabled";
 			if (previous_sibling.gameObject.tag != "Disabled")
 			{
 				previous_sibling.BroadcastMessage("DisableInFlight", SendMessageOptions.DontRequireReceiver);
@@ -350,25 +340,25 @@ public class Wall : MonoBehaviour
 			parent.BroadcastMessage("DestroyWalls", SendMessageOptions.DontRequireReceiver);
 		}
 		manager.can_end_turn = false;
-		if (!(bool) kill_particle_fired)
+		if (!kill_particle_fired)
 		{
-			ps2.transform.position = ((Component) this).transform.position;
+			ps2.transform.position = transform.position;
 			ps2.particleSystem.Emit(3);
-			ps3.transform.position = ((Component) this).transform.position;
+			ps3.transform.position = transform.position;
 			ps3.particleSystem.Emit(3);
-			ps4.transform.position = ((Component) this).transform.position;
+			ps4.transform.position = transform.position;
 			ps4.particleSystem.Emit(3);
-			ps5.transform.position = ((Component) this).transform.position;
+			ps5.transform.position = transform.position;
 			ps5.particleSystem.startColor = graphics.renderer.material.GetColor("_Color") * 0.8f;
 			ps5.particleSystem.Emit(3);
 			manager.ShakeCam(0);
-			((Component) this).audio.clip = killsound;
-			((Component) this).audio.Play();
+			audio.clip = killsound;
+			audio.Play();
 			kill_particle_fired = true;
 		}
 		// The short delay makes the destruction ripple down the chain one segment at a time.
-		yield return new WaitForSeconds((float)0.1);
-		if ((bool) previous_sibling && previous_sibling != ((Component) this).gameObject)
+		yield return new WaitForSeconds(0.1f);
+		if (previous_sibling && previous_sibling != gameObject)
 		{
 			previous_sibling.BroadcastMessage("Kill", false, SendMessageOptions.DontRequireReceiver);
 		}
@@ -379,21 +369,21 @@ public class Wall : MonoBehaviour
 		alive = false;
 		// A head segment survives a collision kill as a stub at its rest position. Only a forced
 		// kill removes it.
-		if (!(bool) firstchild || force == check)
+		if (!firstchild || force)
 		{
-			Object.Destroy(((Component) this).gameObject);
+			Object.Destroy(gameObject);
 		}
 		else
 		{
 			if (owner == 0)
 			{
-				((Component) this).gameObject.tag = "RedStub";
+				gameObject.tag = "RedStub";
 			}
 			if (owner == 1)
 			{
-				((Component) this).gameObject.tag = "BlackStub";
+				gameObject.tag = "BlackStub";
 			}
-			((Component) this).transform.position = rest_position;
+			transform.position = rest_position;
 			graphics.renderer.material = normal_mat;
 			emitter.particleSystem.Stop();
 		}
@@ -403,9 +393,9 @@ public class Wall : MonoBehaviour
 	{
 		// Freezes the whole chain at its rest positions once without destroying it. The Disabled
 		// tag check keeps the spread from looping.
-		if (!(bool) disabled_a)
+		if (!disabled_a)
 		{
-			((Component) this).gameObject.tag = "Disabled";
+			gameObject.tag = "Disabled";
 			if (previous_sibling.gameObject.tag != "Disabled")
 			{
 				previous_sibling.BroadcastMessage("DisableInFlight", SendMessageOptions.DontRequireReceiver);
@@ -416,7 +406,7 @@ public class Wall : MonoBehaviour
 			}
 			manager.can_end_turn = false;
 			disabled_a = true;
-			((Component) this).transform.position = rest_position;
+			transform.position = rest_position;
 		}
 	}
 	public virtual void Main()

@@ -3,7 +3,6 @@ using UnityEngine;
 [System.Serializable]
 public class screen : MonoBehaviour
 {
-	public screen() {}
 	public virtual void OnEnable()
 	{
 		// Supersize factor 2 saves the screenshot at twice the screen resolution each time this is
