@@ -21,8 +21,8 @@ public class CameraManager : MonoBehaviour
 	public float strength;
 	public float smoothTime;
 	private Vector3 velocity;
-	private Vector3 velocity2;
-	private float velocity3;
+	private Vector3 point_velocity;
+	private float power_velocity;
 	
 	public Vector3 point;
 	public float power;
@@ -36,7 +36,7 @@ public class CameraManager : MonoBehaviour
 		strength = 1.0f;
 		smoothTime = 0.3f;
 		velocity = Vector3.zero;
-		velocity2=Vector3.zero;
+		point_velocity=Vector3.zero;
 	}
 	
 	public void Start()
@@ -154,8 +154,8 @@ public class CameraManager : MonoBehaviour
 					
 			// The SmoothDamp velocity fields persist between calls and carry motion from frame to
 			// frame.
-			power = Mathf.SmoothDamp(power,firetowerscript.power,ref velocity3, smoothTime*1.5f);
-			point = Vector3.SmoothDamp(point, hit.point, ref velocity2, smoothTime*0.1f);
+			power = Mathf.SmoothDamp(power,firetowerscript.power,ref power_velocity, smoothTime*1.5f);
+			point = Vector3.SmoothDamp(point, hit.point, ref point_velocity, smoothTime*0.1f);
 			angle = new Vector2(firetowerscript.tower.transform.position.x, firetowerscript.tower.transform.position.z) 
 				- new Vector2(point.x, point.z);
 			angle = angle.normalized;

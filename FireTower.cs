@@ -162,16 +162,16 @@ public class FireTower : MonoBehaviour
 			
 			drawbackline.transform.localScale = new Vector3(distance/20, 0.1f-0.08f*(power),0.2f);
 			
-			AudioSource asd = Camera.main.GetComponent(typeof(AudioSource)) as AudioSource;
+			AudioSource camera_audio = Camera.main.GetComponent(typeof(AudioSource)) as AudioSource;
 			
 			// oldPower is stored in tenths, so a tick plays each time power crosses a tenth step.
 			// For example, 0.34 to 0.41 goes from 3 to 4.
 			if (Mathf.Abs(oldPower-Mathf.Floor(power*10))>0.8f)
 			{
-				asd.pitch = 0.8f+power*1.2f;
-				asd.volume = 0.4f+power*0.4f;
-				asd.clip=dragsound;
-				asd.Play();
+				camera_audio.pitch = 0.8f+power*1.2f;
+				camera_audio.volume = 0.4f+power*0.4f;
+				camera_audio.clip=dragsound;
+				camera_audio.Play();
 				
 				oldPower= Mathf.Floor(power*10);
 			}				

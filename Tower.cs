@@ -28,12 +28,12 @@ public class Tower : MonoBehaviour{
 	RotateTop topscript;
 	public float timer = 0.0f;
 	public bool alive = true;
-	GameObject ps;
-	GameObject ps2;
-	GameObject ps3;
-	GameObject ps4;
-	GameObject ps5;
-	GameObject ps6;
+	GameObject ps_land;
+	GameObject ps_kill;
+	GameObject ps_kill_smoke;
+	GameObject ps_kill_black;
+	GameObject ps_kill_debris;
+	GameObject ps_kill_scorch;
 	bool kill_particle_fired;
 	ObjectPool pool;
 	public AudioClip popsound;
@@ -44,13 +44,13 @@ public class Tower : MonoBehaviour{
 		connections_array = new Array();
 		wallclone_array = new Array();
 		firetower = (FireTower) GameObject.FindWithTag("Manager").GetComponent("FireTower");
-		ps = GameObject.Find("ps_tower_land");
+		ps_land = GameObject.Find("ps_tower_land");
 		if (spinning_top) topscript = (RotateTop) spinning_top.GetComponent("RotateTop");
-		ps2 = GameObject.Find("ps_tower_kill");
-		ps3 = GameObject.Find("ps_tower_kill_smoke");
-		ps4 = GameObject.Find("ps_tower_kill_black");
-		ps5 = GameObject.Find("ps_tower_kill_debris");
-		ps6 = GameObject.Find("ps_tower_kill_scorch");
+		ps_kill = GameObject.Find("ps_tower_kill");
+		ps_kill_smoke = GameObject.Find("ps_tower_kill_smoke");
+		ps_kill_black = GameObject.Find("ps_tower_kill_black");
+		ps_kill_debris = GameObject.Find("ps_tower_kill_debris");
+		ps_kill_scorch = GameObject.Find("ps_tower_kill_scorch");
 		pool = (ObjectPool) GameObject.FindWithTag("Manager").GetComponent(typeof(ObjectPool));
 		audio.clip = popsound;
 		audio.Play();
@@ -108,8 +108,8 @@ public class Tower : MonoBehaviour{
 		}
 
 		if (alive == true){
-			ps.transform.position = final_target;
-			ps.particleSystem.Emit(10);
+			ps_land.transform.position = final_target;
+			ps_land.particleSystem.Emit(10);
 		
 			transform.position = final_target;
 			manager.ShakeCam(-1); // Landing
@@ -244,18 +244,18 @@ public class Tower : MonoBehaviour{
 			// Blocks turn end until the explosion sequence finishes.
 			manager.can_end_turn = false;
 			if(!kill_particle_fired){
-				ps2.transform.position = transform.position;
-				ps2.particleSystem.Emit(9);
-				ps3.transform.position = transform.position;
-				ps3.particleSystem.Emit(9);
-				ps4.transform.position = transform.position;
-				ps4.particleSystem.Emit(9);
-				ps5.transform.position = transform.position;
+				ps_kill.transform.position = transform.position;
+				ps_kill.particleSystem.Emit(9);
+				ps_kill_smoke.transform.position = transform.position;
+				ps_kill_smoke.particleSystem.Emit(9);
+				ps_kill_black.transform.position = transform.position;
+				ps_kill_black.particleSystem.Emit(9);
+				ps_kill_debris.transform.position = transform.position;
 				// Debris takes a darker tint of the tower's own color.
-				ps5.particleSystem.startColor = graphics.renderer.material.GetColor("_Color")*0.8f;
-				ps5.particleSystem.Emit(9);
-				ps6.transform.position = transform.position+new Vector3(0, 0.01f, 0);
-				ps6.particleSystem.Emit(1);
+				ps_kill_debris.particleSystem.startColor = graphics.renderer.material.GetColor("_Color")*0.8f;
+				ps_kill_debris.particleSystem.Emit(9);
+				ps_kill_scorch.transform.position = transform.position+new Vector3(0, 0.01f, 0);
+				ps_kill_scorch.particleSystem.Emit(1);
 				manager.ShakeCam(1);
 				
 				audio.clip = killsound;
@@ -265,12 +265,12 @@ public class Tower : MonoBehaviour{
 			}
 			// Brief delay so the explosion shows before connected walls die.
 			yield return new WaitForSeconds(.2f);
-			IEnumerator enumerator2 = UnityRuntimeServices.GetEnumerator(connections_array);
-			while (enumerator2.MoveNext()) {
-				GameObject wallpiece = (GameObject) enumerator2.Current;
+			IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(connections_array);
+			while (enumerator.MoveNext()) {
+				GameObject wallpiece = (GameObject) enumerator.Current;
 				if (wallpiece){
 					wallpiece.BroadcastMessage("Kill", true, SendMessageOptions.DontRequireReceiver);
-					UnityRuntimeServices.Update(enumerator2, wallpiece);
+					UnityRuntimeServices.Update(enumerator, wallpiece);
 				}
 			}
 			// Hidden first but destroyed only after 1.6 s so the kill sound and particles can

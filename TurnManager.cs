@@ -73,12 +73,12 @@ public class TurnManager : MonoBehaviour
 	
 	public virtual void StartGame()
 	{
-		GameObject tempofficial_red = (GameObject) Object.Instantiate( red_main_prefab , red_start_pos , Quaternion.identity );
-		tempofficial_red.transform.parent = dynamics_container.transform;
-		tempofficial_red.name = "0";
-		GameObject tempofficial_black = (GameObject) Object.Instantiate( black_main_prefab , black_start_pos , Quaternion.identity );
-		tempofficial_black.transform.parent = dynamics_container.transform;
-		tempofficial_black.name = "1";
+		GameObject red_main = (GameObject) Object.Instantiate( red_main_prefab , red_start_pos , Quaternion.identity );
+		red_main.transform.parent = dynamics_container.transform;
+		red_main.name = "0";
+		GameObject black_main = (GameObject) Object.Instantiate( black_main_prefab , black_start_pos , Quaternion.identity );
+		black_main.transform.parent = dynamics_container.transform;
+		black_main.name = "1";
 		tower_fired = false;
 		kill_array = new Array();
 		// Wall numbering restarts at 16000 each match, and ResetGame repeats this.

@@ -333,23 +333,23 @@ public class UIManager : MonoBehaviour
 		
 		if ( playing_game )
 		{
-			UILabel red_name_label = (UILabel) red_name.GetComponent("UILabel");
+			UILabel name_label = (UILabel) red_name.GetComponent("UILabel");
 			if ( ! turnmanager.local )
 			{
-				red_name_label.text = MultiPlayerManager.Instance.red_name;
+				name_label.text = MultiPlayerManager.Instance.red_name;
 			}
 			else
 			{
-				red_name_label.text = "Player 1";
+				name_label.text = "Player 1";
 			}
-			red_name_label = (UILabel) black_name.GetComponent("UILabel");
+			name_label = (UILabel) black_name.GetComponent("UILabel");
 			if ( ! turnmanager.local )
 			{
-				red_name_label.text = MultiPlayerManager.Instance.black_name;
+				name_label.text = MultiPlayerManager.Instance.black_name;
 			}
 			else
 			{
-				red_name_label.text = "Player 2";
+				name_label.text = "Player 2";
 			}
 			UILabel powernumber_label = (UILabel) powernumber.GetComponent("UILabel");
 			if ( firetower.power < 0.3 )

@@ -26,12 +26,12 @@ public class Wall : MonoBehaviour
 	private TurnManager manager;
 	public bool alive = true;
 	public bool firstchild = false;
-	private GameObject ps;
-	private GameObject ps2;
-	private GameObject ps3;
-	private GameObject ps4;
-	private GameObject ps5;
-	private GameObject ps6;
+	private GameObject ps_land;
+	private GameObject ps_kill;
+	private GameObject ps_kill_smoke;
+	private GameObject ps_kill_black;
+	private GameObject ps_kill_debris;
+	private GameObject ps_dead_smoke;
 	private bool kill_particle_fired = false;
 	private ObjectPool pool;
 	public AudioClip popsound;
@@ -39,12 +39,12 @@ public class Wall : MonoBehaviour
 	public AudioClip killsound;
 	public virtual void Start()
 	{
-		ps = GameObject.Find("ps_wall_land");
-		ps2 = GameObject.Find("ps_wall_kill");
-		ps3 = GameObject.Find("ps_wall_kill_smoke");
-		ps4 = GameObject.Find("ps_wall_kill_black");
-		ps5 = GameObject.Find("ps_wall_kill_debris");
-		ps6 = GameObject.Find("ps_wall_dead_smoke");
+		ps_land = GameObject.Find("ps_wall_land");
+		ps_kill = GameObject.Find("ps_wall_kill");
+		ps_kill_smoke = GameObject.Find("ps_wall_kill_smoke");
+		ps_kill_black = GameObject.Find("ps_wall_kill_black");
+		ps_kill_debris = GameObject.Find("ps_wall_kill_debris");
+		ps_dead_smoke = GameObject.Find("ps_wall_dead_smoke");
 		audio.clip = popsound;
 		audio.Play();
 		// The first segment links back to itself, which marks the head of the chain. Kill uses
@@ -112,8 +112,8 @@ public class Wall : MonoBehaviour
 		}
 		if (alive)
 		{
-			ps.transform.position = rest_position;
-			ps.particleSystem.Emit(1);
+			ps_land.transform.position = rest_position;
+			ps_land.particleSystem.Emit(1);
 			audio.clip = landsound;
 			audio.Play();
 		}
@@ -174,22 +174,22 @@ public class Wall : MonoBehaviour
 			// nothing.
 			if (gameObject.tag != "RedStub" && gameObject.tag != "BlackStub" && gameObject.tag != "Disabled" && other.transform.gameObject != previous_sibling && other.transform.gameObject != next_sibling && other.transform.gameObject != start_parent && other.transform.gameObject != parent)
 			{
-				string hash = other.gameObject.tag;
-				if (hash == "RedWallStatic")
+				string other_tag = other.gameObject.tag;
+				if (other_tag == "RedWallStatic")
 				{
 					StartCoroutine( "Kill", false );
 					manager.kill_array.Push(gameObject.name);
 				}
 				else
 				{
-					if (hash == "BlackWallStatic")
+					if (other_tag == "BlackWallStatic")
 					{
 						manager.kill_array.Push(gameObject.name);
 						StartCoroutine( "Kill", false );
 					}
 					else
 					{
-						if (hash == "RedWall")
+						if (other_tag == "RedWall")
 						{
 							if (gameObject.tag == "RedWallFlying")
 							{
@@ -199,7 +199,7 @@ public class Wall : MonoBehaviour
 						}
 						else
 						{
-							if (hash == "BlackWall")
+							if (other_tag == "BlackWall")
 							{
 								if (gameObject.tag == "BlackWallFlying")
 								{
@@ -209,7 +209,7 @@ public class Wall : MonoBehaviour
 							}
 							else
 							{
-								if (hash == "RedWallFlying")
+								if (other_tag == "RedWallFlying")
 								{
 									if (gameObject.tag == "BlackWall")
 									{
@@ -219,7 +219,7 @@ public class Wall : MonoBehaviour
 								}
 								else
 								{
-									if (hash == "BlackWallFlying")
+									if (other_tag == "BlackWallFlying")
 									{
 										if (gameObject.tag == "RedWall")
 										{
@@ -229,7 +229,7 @@ public class Wall : MonoBehaviour
 									}
 									else
 									{
-										if (hash == "Black")
+										if (other_tag == "Black")
 										{
 											if (gameObject.tag == "RedWallFlying" || gameObject.tag == "BlackWallFlying")
 											{
@@ -239,7 +239,7 @@ public class Wall : MonoBehaviour
 										}
 										else
 										{
-											if (hash == "Red")
+											if (other_tag == "Red")
 											{
 												if (gameObject.tag == "RedWallFlying" || gameObject.tag == "BlackWallFlying")
 												{
@@ -249,7 +249,7 @@ public class Wall : MonoBehaviour
 											}
 											else
 											{
-												if (hash == "BlackFlying")
+												if (other_tag == "BlackFlying")
 												{
 													// A flying tower is hit only after its timer passes
 													// 0.2 s, which keeps it from being destroyed as it
@@ -265,7 +265,7 @@ public class Wall : MonoBehaviour
 												}
 												else
 												{
-													if (hash == "RedFlying")
+													if (other_tag == "RedFlying")
 													{
 														if (!(((Tower)other.gameObject.GetComponent(typeof(Tower))).timer <= 0.2f))
 														{
@@ -278,13 +278,13 @@ public class Wall : MonoBehaviour
 													}
 													else
 													{
-														if (hash == "Disabled")
+														if (other_tag == "Disabled")
 														{
 															return;
 														}
 														else
 														{
-															if (hash == "RedStub")
+															if (other_tag == "RedStub")
 															{
 																if (gameObject.tag == "RedWallFlying")
 																{
@@ -294,7 +294,7 @@ public class Wall : MonoBehaviour
 															}
 															else
 															{
-																if (hash == "BlackStub")
+																if (other_tag == "BlackStub")
 																{
 																	if (gameObject.tag == "BlackWallFlying")
 																	{
@@ -342,15 +342,15 @@ public class Wall : MonoBehaviour
 		manager.can_end_turn = false;
 		if (!kill_particle_fired)
 		{
-			ps2.transform.position = transform.position;
-			ps2.particleSystem.Emit(3);
-			ps3.transform.position = transform.position;
-			ps3.particleSystem.Emit(3);
-			ps4.transform.position = transform.position;
-			ps4.particleSystem.Emit(3);
-			ps5.transform.position = transform.position;
-			ps5.particleSystem.startColor = graphics.renderer.material.GetColor("_Color") * 0.8f;
-			ps5.particleSystem.Emit(3);
+			ps_kill.transform.position = transform.position;
+			ps_kill.particleSystem.Emit(3);
+			ps_kill_smoke.transform.position = transform.position;
+			ps_kill_smoke.particleSystem.Emit(3);
+			ps_kill_black.transform.position = transform.position;
+			ps_kill_black.particleSystem.Emit(3);
+			ps_kill_debris.transform.position = transform.position;
+			ps_kill_debris.particleSystem.startColor = graphics.renderer.material.GetColor("_Color") * 0.8f;
+			ps_kill_debris.particleSystem.Emit(3);
 			manager.ShakeCam(0);
 			audio.clip = killsound;
 			audio.Play();
