@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Online play (jobs 14-19) on the games-service stand-in: this player's id is "me"; the host plays the opponent.
+/// Online play on the games-service stand-in: this player's id is "me"; the host plays the opponent.
 /// </summary>
 public class OnlineTests : Game
 {
@@ -123,7 +123,7 @@ public class OnlineTests : Game
 		Assert.Equal("7+9", Text(ui.label_toprank));
 	}
 
-	// Rules the jobs rest on.
+	// Rules that online play rests on.
 
 	[Fact]
 	public void LowestIdOrdinalPlaysRedAndOpponentColoursGoOnTheOtherSide()
